@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BlockSectumsempra: MonoBehaviour
+{
+    public void BSShield()
+    {
+        Destroy(gameObject);
+    }
+}

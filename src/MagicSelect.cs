@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MagicSelect : MonoBehaviour {
+  public void OnClick()
+  {
+    Main.instance
+        .DoVibrateButton();
+    SendMessageUpwards("BCSelectMagic", int.Parse(name));
+  }
+}
