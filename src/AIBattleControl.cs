@@ -96,7 +96,9 @@ public class AIBattleControl : MonoBehaviour
     {
         if (obj != null && obj == _Magic.GetObjectMagic())
         {
-            
+            MagicBehaviour.MagicData d = obj.GetComponent<MagicBehaviour>().magic_data;
+            if (d.en.move && !Main.instance.IsBattlePlayer())
+                _Battle.DoHit(d.player, d.en);
         }
     }
 

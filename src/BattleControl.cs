@@ -39,7 +39,9 @@ public class BattleControl : WandControl
 
 		if (obj != null && obj == magic.GetObjectMagic())
         {
-            
+            MagicBehaviour.MagicData d = obj.GetComponent<MagicBehaviour>().magic_data;
+            if (d.en.move && !Main.instance.IsBattlePlayer())
+                _Battle.DoHit(d.player, d.en);
 		}
     }
 

@@ -143,7 +143,7 @@ public class Login : MonoBehaviour
 		TCP.ClearRemote();
 
 		Remote remote = new Remote();
-		remote.Connect(_Host, int.Parse(_Port));
+		remote.Connect(Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? _Host, int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? _Port));
 		remote.ProcessEvents();
 		yield return new WaitForSeconds(0.1f);
 

@@ -8,7 +8,7 @@ public class MSGBox : MonoBehaviour
     OK_CANCEL
   }
 
-  public static void Open(MSGBox.Type type, string message, System.Action ok_callback, System.Action cancel_callback, string ok_text = "Ok") {
+  public static void Open(MSGBox.Type type, string message, System.Action ok_callback = null, System.Action cancel_callback = null, string ok_text = "Ok") {
     var top = GameObject.Find("UITop");
     var background = top.transform.Find("Warn").gameObject;
 

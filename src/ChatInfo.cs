@@ -1,0 +1,5 @@
+public class ChatInfo {
+	public enum Channel {
+		LOBBY
+	}
+}
