@@ -154,6 +154,8 @@ public static class GameHost
 
     public static void Main()
     {
+        // The game server is on this machine unless the settings say otherwise.
+        Environment.SetEnvironmentVariable("GAME_SERVER_HOST", Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "127.0.0.1");
         BlockingCollection<string> lines = new BlockingCollection<string>();
         new Thread(() => {
             string line;

@@ -65,6 +65,14 @@ public abstract class GameTest : IDisposable
         return GameObject.Find(path).GetComponent<Image>().sprite.name;
     }
 
+    // Every battle spell at the top level, so that each cast succeeds.
+    protected static void MasterBattleSpells(User user)
+    {
+        foreach (int spell in user.move_control) {
+            user.GetLearn(user.cur_wand, spell).lv = 10;
+        }
+    }
+
     protected static User Login()
     {
         Run("click Login/Cons0/PlayNow");

@@ -108,13 +108,6 @@ public class JobTests : GameTest
         Assert.True(Until(() => GameObject.Find("UITop/Result") != null));
     }
 
-    static void MasterBattleSpells(User user)
-    {
-        foreach (int spell in user.move_control) {
-            user.GetLearn(user.cur_wand, spell).lv = 10;
-        }
-    }
-
     [Fact]
     public void BattleBot_FightsToResultAndBackToWand()
     {

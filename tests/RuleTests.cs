@@ -136,6 +136,19 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void DuelRequest_CancelTellsTheRequester()
+    {
+        using (Peer peer = new Peer(Server.Port, "Bob")) {
+            User user = Login();
+            peer.Send("cs_battle_request", "\"user_id\":" + user._Data.user_id);
+            Assert.True(Until(() => Text("UITop/Warn/Text") == "Bob want to duel with you"));
+            Run("click UITop/Warn/Cancel");
+            Assert.Contains(user._Data.first_name, peer.Wait("sc_msg_box").GetString());
+            Assert.Equal("wand", Scene);
+        }
+    }
+
+    [Fact]
     public void MoveControl_SlotsSwapAndComeBackAfterLogin()
     {
         User user = Login();
@@ -221,12 +234,23 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void BotBattle_MoveSpellHitsWhenItsEffectEnds()
+    {
+        BattleControl control = EnterBotBattle();
+        MasterBattleSpells(Main.instance._User);
+        User bot = Main.instance._RemoteBattle.enemy;
+        Array.Clear(bot.move_control);
+        Assert.True(Until(() => !control._Battle.IsEnd()));
+        Run("swipe down", "wait 1");
+        Assert.Equal(bot._Stats.hp_max, bot._Stats.hp);
+        Run("wait 1.5");
+        Assert.Equal(bot._Stats.hp_max - StatsManager.GetAttack(20, 0), bot._Stats.hp);
+    }
+
+    [Fact]
     public void Tutor_MoveTutorialEndsAfterEveryDirection()
     {
-        User user = Login();
-        foreach (int spell in user.move_control) {
-            user.GetLearn(user.cur_wand, spell).lv = 10;
-        }
+        MasterBattleSpells(Login());
         PlayerPrefs.SetInt("battle_enabled", 1);
         Run("click Battle/BattleButton", "click Battle/Fight");
         Assert.True(Until(() => Scene == "battle"));
