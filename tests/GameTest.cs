@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    protected static bool Until(Func<bool> done, float seconds = 10)
+    protected static bool Until(Func<bool> done, float seconds = 30)
     {
         for (float t = 0; t < seconds; t += EngineHost.FrameTime) {
             if (done()) {

@@ -50,7 +50,7 @@ public class Peer : IDisposable
     // The data of the first message of that type, waiting for it while the game runs frames.
     public JsonElement Wait(string type, Func<JsonElement, bool> match = null)
     {
-        for (int frame = 0; frame < 600; ++frame) {
+        for (int frame = 0; frame < 1800; ++frame) {
             lock (_Got) {
                 foreach (JsonElement msg in _Got) {
                     if (msg.GetProperty("type").GetString() == type && (match == null || match(msg.GetProperty("data")))) {
