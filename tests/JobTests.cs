@@ -84,6 +84,11 @@ public class JobTests : GameTest
         Assert.Equal("Wand2", GameObject.Find("Control/Wand/Root").transform.GetChild(0).name);
         Assert.Equal(2, PlayerPrefs.GetInt("select_wand"));
         Assert.Null(GameObject.Find("Control/WandList"));
+        PlayerPrefs.SetInt("battle_enabled", 1);
+        Run("click Battle/BattleButton", "click Battle/Fight");
+        Assert.True(Until(() => Scene == "battle"));
+        Main.instance.OnBattleEnd();
+        Assert.True(Until(() => Scene == "wand" && GameObject.Find("Control/Wand/Root/Wand2") != null));
     }
 
     [Fact]
