@@ -36,6 +36,9 @@ public class JobTests : GameTest
     [Fact]
     public void FacebookLogin_SavesIdAndLogoutForgetsIt()
     {
+        Run("click Login/Cons0/LoginFacebook", "wait 0.5");
+        Assert.Equal("login", Scene);
+        Assert.False(PlayerPrefs.HasKey("LOGIN_ID"));
         Environment.SetEnvironmentVariable("FB_USER_ID", "4242");
         Environment.SetEnvironmentVariable("FB_USER_NAME", "Ann Lee");
         try {
@@ -184,9 +187,16 @@ public class JobTests : GameTest
             peer.Wait("sc_chat");
             Login();
             Assert.Equal("hi all", Text("ChatView/Root/" + peer.UserId + "/Text"));
+            Assert.Equal("Rank/f", Sprite("ChatView/Root/" + peer.UserId + "/Rank"));
             Run("click Battle/Duel", "wait 1");
             Assert.Equal("Bob", Text("ChatFull/Root/View/Lines/" + peer.UserId + "/Name"));
             Assert.Equal("Bob", Text("ChatFull/Root/View/Users/" + peer.UserId + "/Name"));
+            int id;
+            using (Peer other = new Peer(Server.Port, "Cy")) {
+                id = other.UserId;
+                Assert.True(Until(() => Text("ChatFull/Root/View/Users/" + id + "/Name") == "Cy"));
+            }
+            Assert.True(Until(() => GameObject.Find("ChatFull/Root/View/Users/" + id) == null));
             Run("type ChatFull/Root/View/Input he\"llo\\", "click ChatFull/Root/View/Send");
             peer.Wait("sc_chat", d => d.GetProperty("msg").GetString() == "hello");
             Run("click ChatFull/Root/View/Close", "wait 1");
@@ -233,7 +243,9 @@ public class JobTests : GameTest
             Assert.Equal("Rep 0", Text(row + "/Rep"));
             peer.Send("cs_battle_success", "\"enemy_rep\":0,\"enemy_win\":0");
             Assert.True(Until(() => Text(row + "/Rep") != "Rep 0"));
-            Run("click " + row + "/Delete");
+            Run("click " + row);
+            Assert.Equal("Bob", Text("UITop/Info/Profile/User/Name"));
+            Run("click UITop/Info/Close", "click " + row + "/Delete");
             Assert.Equal("delete Bob?", Text("UITop/Warn/Text"));
             Run("click UITop/Warn/Ok");
             Assert.True(Until(() => GameObject.Find(row) == null));
