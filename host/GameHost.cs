@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
-using System.IO;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;

@@ -269,11 +269,6 @@ public static class Scenes
     }
 
     // ---- prefabs the scripts load through Resources
-    static GameObject Prefab(string path)
-    {
-        return EngineHost.CreatePrefab(path);
-    }
-
     static GameObject Child(GameObject parent, string path)
     {
         foreach (string name in path.Split('/')) {
@@ -286,23 +281,23 @@ public static class Scenes
 
     static void RegisterPrefabs()
     {
-        Prefab("GAv3").AddComponent<GoogleAnalyticsV3>();
-        Prefab("GAds").AddComponent<Admob>();
+        EngineHost.CreatePrefab("GAv3").AddComponent<GoogleAnalyticsV3>();
+        EngineHost.CreatePrefab("GAds").AddComponent<Admob>();
         for (int i = 0; i < WandDB.db.Count; ++i) {
-            Child(Prefab("Wand/" + WandDB.db[i].name), "point0");
+            Child(EngineHost.CreatePrefab("Wand/" + WandDB.db[i].name), "point0");
         }
-        Prefab("Magic/Cast");
+        EngineHost.CreatePrefab("Magic/Cast");
         for (int i = 0; i < MagicDB.db.Count; ++i) {
             MagicDB.MagicEntry en = MagicDB.db[i];
-            GameObject go = Prefab("Magic/" + en.prefab);
+            GameObject go = EngineHost.CreatePrefab("Magic/" + en.prefab);
             go.AddComponent<MagicBehaviour>();
             go.AddComponent<AudioSource>().clip = Clip(en.prefab.Replace(' ', '_'), 1f);
             if (en.type == MagicDB.MagicType.BATTLE) {
                 go.AddComponent<VibrateBehaviour>();
             }
         }
-        Child(Prefab("expel"), "rot/node");
-        Prefab("Gesture").AddComponent<Animator>();
+        Child(EngineHost.CreatePrefab("expel"), "rot/node");
+        EngineHost.CreatePrefab("Gesture").AddComponent<Animator>();
         foreach (string s in new[] { "tick", "tick2", "start" }) {
             EngineHost.RegisterResource("Sound/" + s, Clip(s, 0.5f));
         }
