@@ -155,6 +155,8 @@ public static class GameHost
     {
         // The game server is on this machine unless the settings say otherwise.
         Environment.SetEnvironmentVariable("GAME_SERVER_HOST", Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "127.0.0.1");
+        // The saved values stay from one start to the next, as on a device.
+        PlayerPrefs.KeepIn(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "WandDuel", "PlayerPrefs.json"));
         BlockingCollection<string> lines = new BlockingCollection<string>();
         new Thread(() => {
             string line;

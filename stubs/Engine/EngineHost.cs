@@ -1,9 +1,12 @@
-// Stands in for the Unity engine: the player loop and scenes (EngineHost, the host's side), Time, Input, Application, Resources, PlayerPrefs.
+// Stands in for the Unity engine: the player loop and scenes (EngineHost, the host's side), Time, Input, Application, Resources, PlayerPrefs (in memory, or in a file the host names).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -256,16 +259,35 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> prefs = new Dictionary<string, object>();
+        static string file;
         public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { prefs.Remove(key); }
-        public static void DeleteAll() { prefs.Clear(); }
+        public static void DeleteKey(string key) { prefs.Remove(key); Write(); }
+        public static void DeleteAll() { prefs.Clear(); Write(); }
         public static void Save() { }
-        public static void SetInt(string key, int value) { prefs[key] = value; }
-        public static void SetFloat(string key, float value) { prefs[key] = value; }
-        public static void SetString(string key, string value) { prefs[key] = value; }
+        public static void SetInt(string key, int value) { prefs[key] = value; Write(); }
+        public static void SetFloat(string key, float value) { prefs[key] = value; Write(); }
+        public static void SetString(string key, string value) { prefs[key] = value; Write(); }
         public static int GetInt(string key, int defaultValue = 0) { object v; return prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { object v; return prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { object v; return prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+
+        // The host's side: read the values kept in the file, and write it at each change.
+        public static void KeepIn(string path)
+        {
+            file = path;
+            if (!File.Exists(path)) return;
+            foreach (var p in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(path)))
+                prefs[p.Key] = p.Value[0] == "int" ? int.Parse(p.Value[1], CultureInfo.InvariantCulture)
+                    : p.Value[0] == "float" ? float.Parse(p.Value[1], CultureInfo.InvariantCulture) : (object)p.Value[1];
+        }
+
+        static void Write()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonSerializer.Serialize(prefs.ToDictionary(p => p.Key, p => new[] {
+                p.Value is int ? "int" : p.Value is float ? "float" : "string", Convert.ToString(p.Value, CultureInfo.InvariantCulture) })));
+        }
     }
 }
 
