@@ -173,7 +173,7 @@ public class Magic : MonoBehaviour
 			if(_IsBack)
 			{
 				Quaternion er = _ObjectCast.transform.localRotation;
-				_ObjectCast.transform.localRotation = Quaternion.Euler(new Vector3(er.eulerAngles.x / 360, er.eulerAngles.y / 360, (er.eulerAngles.z + 180) / 360));
+				_ObjectCast.transform.localRotation = Quaternion.Euler(new Vector3(er.eulerAngles.x, er.eulerAngles.y, er.eulerAngles.z + 180));
 			}
 			this.Invoke("DoMagic", 1);
 		}
@@ -208,7 +208,7 @@ public class Magic : MonoBehaviour
 		if(_IsBack)
 		{
 			Quaternion er = _ObjectMagic.transform.localRotation;
-			_ObjectMagic.transform.localRotation = Quaternion.Euler(new Vector3(er.eulerAngles.x / 360, er.eulerAngles.y / 360, (er.eulerAngles.z + 180) / 360));
+			_ObjectMagic.transform.localRotation = Quaternion.Euler(new Vector3(er.eulerAngles.x, er.eulerAngles.y, er.eulerAngles.z + 180));
 		}
 
 		if(_OnStart != null)

@@ -76,6 +76,7 @@ public class UIChat : MonoBehaviour
 
         transform.Find( "View" ).gameObject.SetActive( true );
         iTween.MoveTo( gameObject, iTween.Hash( "position", _MenuOpenPos, "easetype", "easeOutBack", "time", 0.5f, "oncomplete", "OnOpenComplete" ) );
+        _IsOpen = true;
 
         BuildChat();
 

@@ -49,7 +49,7 @@ public class User {
     {
         if (Main.instance.IsOnline())
         {
-            string data = string.Format("\"level\":{0},\"exp\":{1},\"wand\":{2},\"spell\":{3}", d.lv, d.exp, _CurWand, _CurSpell);
+            string data = string.Format(System.Globalization.CultureInfo.InvariantCulture, "\"level\":{0},\"exp\":{1},\"wand\":{2},\"spell\":{3}", d.lv, d.exp, _CurWand, _CurSpell);
             TCP.GetRemote().GetPacket().SendData("cs_update_learn_data", data);
         }
         else {

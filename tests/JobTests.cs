@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,9 +66,16 @@ public class JobTests : GameTest
         User user = Login();
         GameData.Learn learn = user.GetLearn(1, 1);
         learn.lv = 5;
-        learn.exp = 4;
-        for (int i = 0; i < 30 && learn.lv == 5; ++i) {
-            Run("press", "wait 1.2", "release", "wait 1.2");
+        learn.exp = 3.5f;
+        // Experience with a fraction reaches the server on a device that writes a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            for (int i = 0; i < 30 && learn.lv == 5; ++i) {
+                Run("press", "wait 1.2", "release", "wait 1.2");
+            }
+        } finally {
+            CultureInfo.CurrentCulture = culture;
         }
         Assert.Equal(6, learn.lv);
         Assert.Equal(0, learn.exp);
@@ -129,6 +137,10 @@ public class JobTests : GameTest
         Assert.Equal("Bot", Main.instance._BattleType);
         Assert.Equal(Main.instance._RemoteBattle.enemy._Data.first_name, Text("BotProfile/Name"));
         Assert.NotNull(GameObject.Find("BattleControl/RootTutor"));
+        // The bot's spells face the player: turned half a turn.
+        Magic enemy = GameObject.Find("BattleControl/EnemyWand/Root").GetComponent<Magic>();
+        Assert.True(Until(() => enemy.GetObjectMagic() != null));
+        Assert.Equal(180, enemy.GetObjectMagic().transform.localRotation.eulerAngles.z);
         FightToResult();
         Assert.NotNull(GameObject.Find("BattleControl/RootTutor/Tutor"));
         string result = Text("UITop/Result/Text");
