@@ -63,7 +63,7 @@ public class BattleControl : WandControl
 
         if (Main.instance.IsBattlePlayer())
         {
-            // If the wand's magic is already mid-spell, the cast ends in DoKamibCd and costs no
+            // If the wand's magic is already mid-spell, the cast ends in DoBlinkCd and costs no
             // stamina.
             if (magic.IsSpell()==false)
             {
@@ -92,14 +92,14 @@ public class BattleControl : WandControl
 				}
                 else
                 {
-                    // Without enough stamina, the DoKamibSt path is taken and nothing is sent.
-                    _Player.DoKamibSt();
+                    // Without enough stamina, the DoBlinkSt path is taken and nothing is sent.
+                    _Player.DoBlinkSt();
                 }
             }
             else 
             {
 				// if yours is magic casting, i will get stun
-                _Player.DoKamibCd();
+                _Player.DoBlinkCd();
             }
 
         }

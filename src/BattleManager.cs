@@ -107,10 +107,10 @@ public class BattleManager : MonoBehaviour {
 					// You cannot attack now.
 				}
 			} else {
-				console.DoKamibSt ();
+				console.DoBlinkSt ();
 			}
 		} else {
-			console.DoKamibCd ();
+			console.DoBlinkCd ();
 		}
 	}
 

@@ -24,9 +24,9 @@ public class Player : MonoBehaviour
 
     float _MaxCd = 1f;
 
-    Color _DefCdColorSt = new Color( 255f / 255f, 200f / 255f, 0 / 255f, 1.0f );
-    Color _SwapCdColorSt1 = new Color( 255f / 255f, 255f / 255f, 0 / 255f, 1.0f );
-    Color _SwapCdColorSt2 = new Color( 128f / 255f, 100f / 255f, 0 / 255f, 1.0f );
+    Color _DefColorCd = new Color( 255f / 255f, 200f / 255f, 0 / 255f, 1.0f );
+    Color _SwapColorCd1 = new Color( 255f / 255f, 255f / 255f, 0 / 255f, 1.0f );
+    Color _SwapColorCd2 = new Color( 128f / 255f, 100f / 255f, 0 / 255f, 1.0f );
 
     Color _DefColorSt = new Color( 0f / 255f, 220f / 255f, 255f / 255f, 1.0f );
     Color _SwapColorSt1 = new Color( 0f / 255f, 255f / 255f, 255f / 255f, 1.0f );
@@ -90,7 +90,7 @@ public class Player : MonoBehaviour
     public void DoShowSpell( int id )
     {
         var newPos = _StartSpell.GetComponent<RectTransform>().anchoredPosition;
-        GameObject obj = GameObject.Instantiate( _SpellName.gameObject ) as GameObject;
+        GameObject obj = GameObject.Instantiate( _SpellName.gameObject );
         obj.GetComponent<Text>().text = MagicDB.Get( id ).name;
         obj.transform.SetParent( _SpellName.transform.parent );
         obj.transform.localPosition = Vector3.zero;
@@ -218,7 +218,7 @@ public class Player : MonoBehaviour
         {
             _User._Stats.hp = _User._Stats.hp_max;
         }
-        _GHp.value = ( float )( _User._Stats.hp / _User._Stats.hp_max );
+        _GHp.value = _User._Stats.hp / _User._Stats.hp_max;
     }
 
     public void DoUpdateSt( float v )
@@ -232,7 +232,7 @@ public class Player : MonoBehaviour
         {
             _User._Stats.st = _User._Stats.st_max;
         }
-        _GSt.value = ( float )( _User._Stats.st / _User._Stats.st_max );
+        _GSt.value = _User._Stats.st / _User._Stats.st_max;
     }
 
     public void DoUpdateCd( float v_max )
@@ -246,12 +246,12 @@ public class Player : MonoBehaviour
         iTween.ShakePosition( _Avatar, iTween.Hash( "amount", new Vector3( 2f, 2f, 0 ), "time", 0.75f ) );
     }
 
-    public void DoKamibSt()
+    public void DoBlinkSt()
     {
-        StartCoroutine( Kamib() );
+        StartCoroutine( BlinkSt() );
     }
 
-    IEnumerator Kamib()
+    IEnumerator BlinkSt()
     {
         int i = 0;
         while ( i < 2 )
@@ -268,22 +268,22 @@ public class Player : MonoBehaviour
         }
     }
 
-    public void DoKamibCd()
+    public void DoBlinkCd()
     {
-        StartCoroutine( KamibCd() );
+        StartCoroutine( BlinkCd() );
     }
 
-    IEnumerator KamibCd()
+    IEnumerator BlinkCd()
     {
         int i = 0;
         while ( i < 2 )
         {
             {
-                _CCd.color = _SwapCdColorSt1;
+                _CCd.color = _SwapColorCd1;
                 yield return new WaitForSeconds( 0.05f );
-                _CCd.color = _SwapCdColorSt2;
+                _CCd.color = _SwapColorCd2;
                 yield return new WaitForSeconds( 0.05f );
-                _CCd.color = _DefCdColorSt;
+                _CCd.color = _DefColorCd;
                 yield return new WaitForSeconds( 0.05f );
             }
             ++i;
@@ -324,7 +324,7 @@ public class Player : MonoBehaviour
         _WandObj = _Wand.transform.GetChild( 0 ).gameObject;
         _WandObj.SetActive( false );
 
-        GameObject obj = Instantiate( Resources.Load( "expel" ) ) as GameObject; ;
+        GameObject obj = Instantiate( Resources.Load( "expel" ) ) as GameObject;
         obj.transform.SetParent( _Wand.transform );
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localScale = Vector3.one;
@@ -332,19 +332,19 @@ public class Player : MonoBehaviour
         Transform node = obj.transform.Find( "rot/node" );
 
         // add wand to expel by clone
-        GameObject _newWand = GameObject.Instantiate( _WandObj ) as GameObject;
-        _newWand.SetActive( true );
+        GameObject newWand = GameObject.Instantiate( _WandObj );
+        newWand.SetActive( true );
 
         GameObject objJunk = null;
-        Magic.FindPoint( _newWand.transform, ref objJunk );
+        Magic.FindPoint( newWand.transform, ref objJunk );
         if ( objJunk != null )
         {
             GameObject.Destroy( objJunk );
         }
 
-        _newWand.transform.SetParent( node );
-        _newWand.transform.localPosition = Vector3.zero;
-        _newWand.transform.localScale = Vector3.one;
+        newWand.transform.SetParent( node );
+        newWand.transform.localPosition = Vector3.zero;
+        newWand.transform.localScale = Vector3.one;
 
         StartCoroutine( ExpelEnd( obj, _WandObj ) );
     }
@@ -406,7 +406,7 @@ public class Player : MonoBehaviour
                 vv = _MaxCd;
             }
 
-            _GCd.value = ( float )( vv / _MaxCd );
+            _GCd.value = vv / _MaxCd;
         }
     }
 }
