@@ -20,8 +20,8 @@ public class Breakable : MonoBehaviour
 	{
 		if(_Effect != null)
 		{
-			EllipsoidParticleEmitter collider = _Effect.GetComponent<EllipsoidParticleEmitter>();
-			collider.emit = true;
+			EllipsoidParticleEmitter emitter = _Effect.GetComponent<EllipsoidParticleEmitter>();
+			emitter.emit = true;
 		}
 
 		foreach(Transform child in transform)

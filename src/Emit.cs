@@ -7,8 +7,8 @@ public class Emit : MonoBehaviour
 
 	void Start()
 	{
-		EllipsoidParticleEmitter collider = GetComponent<EllipsoidParticleEmitter>();
-		if(collider == null)
+		EllipsoidParticleEmitter emitter = GetComponent<EllipsoidParticleEmitter>();
+		if(emitter == null)
 		{
 			return;
 		}
@@ -17,11 +17,11 @@ public class Emit : MonoBehaviour
 	
 	private void EmitStop()
 	{
-		EllipsoidParticleEmitter collider = GetComponent<EllipsoidParticleEmitter>();
-		if(collider == null)
+		EllipsoidParticleEmitter emitter = GetComponent<EllipsoidParticleEmitter>();
+		if(emitter == null)
 		{
 			return;
 		}
-		collider.emit = false;
+		emitter.emit = false;
 	}
 }

@@ -7,22 +7,22 @@ public class EmitDelay : MonoBehaviour
 
 	void Start()
 	{
-		EllipsoidParticleEmitter collider = GetComponent<EllipsoidParticleEmitter>();
-		if(collider == null)
+		EllipsoidParticleEmitter emitter = GetComponent<EllipsoidParticleEmitter>();
+		if(emitter == null)
 		{
 			return;
 		}
-		collider.emit = false;
+		emitter.emit = false;
 		Invoke("EmitStop", _Time);
 	}
 	
 	private void EmitStop()
 	{
-		EllipsoidParticleEmitter collider = GetComponent<EllipsoidParticleEmitter>();
-		if(collider == null)
+		EllipsoidParticleEmitter emitter = GetComponent<EllipsoidParticleEmitter>();
+		if(emitter == null)
 		{
 			return;
 		}
-		collider.emit = true;
+		emitter.emit = true;
 	}
 }
