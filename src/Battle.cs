@@ -92,7 +92,7 @@ public class Battle : MonoBehaviour
             Remote remote = TCP.GetRemote();
             if (remote != null)
             {
-                string json = $@"""mode"":""{"offline"}"",""user_id"":{0}";
+                string json = "\"mode\":\"offline\",\"user_id\":0";
                 remote.GetPacket().SendData("cs_enter_battle", json);
             }
         }

@@ -9,9 +9,9 @@ public class BattleManager : MonoBehaviour {
 	protected void Start () {
 		_CountDown.gameObject.SetActive (false);
 		if (Main.instance.IsBattlePlayer ()) {
-			Remote tcp = TCP.GetRemote ();
-			if (tcp != null) {
-				tcp.GetPacket ().SendData ("cs_battle_ready", string.Empty);
+			Remote remote = TCP.GetRemote ();
+			if (remote != null) {
+				remote.GetPacket ().SendData ("cs_battle_ready", string.Empty);
 			}
 		} else {
 			DoBattleStart ();
@@ -81,15 +81,15 @@ public class BattleManager : MonoBehaviour {
 		return !_BattleStart;
 	}
 
-	public void DoAttack(Magic magic, Player console, int spell_id, int spell_level, bool is_cast) {
+	public void DoAttack(Magic magic, Player player, int spell_id, int spell_level, bool is_cast) {
 		if (!magic.IsSpell()) {
 			float sp_cost = 5 - spell_level / 3;
-			if (console.IsSpell (sp_cost)) {
-				if (!console.IsStun()) {
-					bool success = magic.Doom (spell_id, spell_level, is_cast, console);
+			if (player.IsSpell (sp_cost)) {
+				if (!player.IsStun()) {
+					bool success = magic.Doom (spell_id, spell_level, is_cast, player);
 					magic.TryDestroyMagic (false);
-					console.DoShowSpell (spell_id);
-					console.DoUpdateSt (-sp_cost);
+					player.DoShowSpell (spell_id);
+					player.DoUpdateSt (-sp_cost);
 					int dbid = 0;
 					if (success) {
 						dbid = spell_id;
@@ -99,25 +99,25 @@ public class BattleManager : MonoBehaviour {
 					if (en.battle_time > 0) {
 						cd = en.battle_time;
 					}
-					console.DoUpdateCd (cd);
+					player.DoUpdateCd (cd);
 					if (!en.move) {
-						DoHit (console, en);
+						DoHit (player, en);
 					}
 				} else {
 					// You cannot attack now.
 				}
 			} else {
-				console.DoBlinkSt ();
+				player.DoBlinkSt ();
 			}
 		} else {
-			console.DoBlinkCd ();
+			player.DoBlinkCd ();
 		}
 	}
 
-	public void DoRemoteAttack(Magic magic, Player console, int spell_id) {
-		magic.RemoteDoom (spell_id, false, console);
+	public void DoRemoteAttack(Magic magic, Player player, int spell_id) {
+		magic.RemoteDoom (spell_id, false, player);
 		magic.TryDestroyMagic (false);
-		console.DoShowSpell (spell_id);
+		player.DoShowSpell (spell_id);
 		int dbid = 0;
 		if (spell_id > 0) {
 			dbid = spell_id;
@@ -127,7 +127,7 @@ public class BattleManager : MonoBehaviour {
 		if (en.battle_time > 0) {
 			cd = en.battle_time;
 		}
-		console.DoUpdateCd (cd);
+		player.DoUpdateCd (cd);
 	}
 
 	public void DoRemoteHit (Player player, int value) {
@@ -151,11 +151,11 @@ public class BattleManager : MonoBehaviour {
 		}
 	}
 
-	public void DoEnd (Player console) {
+	public void DoEnd (Player winner) {
 		User user = Main.instance._User;
 		if (Main.instance.IsOnline()) {
 			string jsdata;
-			if (console.GetUser ().Equals (user)) {
+			if (winner.GetUser ().Equals (user)) {
 				jsdata = string.Format (
 					"\"enemy_rep\":{0},\"enemy_win\":{1}",
 					Main.instance._RemoteBattle.enemy.rep, 0
@@ -169,10 +169,10 @@ public class BattleManager : MonoBehaviour {
 			TCP.GetRemote ().GetPacket ().SendData ("cs_battle_success", jsdata);
 		}else {
 			string message = string.Empty;
-			if (console.GetUser().Equals(user)) {
-				message = string.Format ("You Win !!");
+			if (winner.GetUser().Equals(user)) {
+				message = "You Win !!";
 			}else{
-				message = string.Format ("You Lose.. need more practice");
+				message = "You Lose.. need more practice";
 			}
 			Main.instance.GAnalytics().LogEvent ("Battle", "End", Helper.GetCurrentBattleMode(), 0);
 			var script_Top = GameObject.Find("UITop").GetComponent<UITop>();
