@@ -10,7 +10,7 @@ public class MagicBehaviour : MonoBehaviour
 		public MagicDB.MagicEntry en;
 	}
 
-	private GameObject _Obj; // Sound Object
+	private GameObject _SoundObject;
 
 	private MagicData _MagicData = null;
 	public MagicData magic_data
@@ -31,16 +31,16 @@ public class MagicBehaviour : MonoBehaviour
 		AudioSource audio = GetComponent<AudioSource>();
 		if(audio != null)
 		{
-			_Obj = Main.instance.Sound().AddSound(audio);
+			_SoundObject = Main.instance.Sound().AddSound(audio);
 			Destroy(audio);
 		}
 	}
 
 	private void OnDestroy()
 	{
-		if(_Obj != null)
+		if(_SoundObject != null)
 		{
-			Main.instance.Sound().DestroySound(_Obj);
+			Main.instance.Sound().DestroySound(_SoundObject);
 		}
 	}
 }

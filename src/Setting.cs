@@ -120,19 +120,19 @@ public class Setting : MonoBehaviour
 
         Main.instance.DoVibrateButton();
 
-        DRAVIRIO.GPGS _GPGS = Main.instance.GPGS();
+        DRAVIRIO.GPGS gpgs = Main.instance.GPGS();
 
-        if ( _GPGS.IsAuthenticate() == true )
+        if ( gpgs.IsAuthenticate() == true )
         {
-            _GPGS.ShowAchievement();
+            gpgs.ShowAchievement();
         }
         else
         {
-            _GPGS.Login( ( success ) =>
+            gpgs.Login( ( success ) =>
              {
                  if ( success == true )
                  {
-                     _GPGS.ShowAchievement();
+                     gpgs.ShowAchievement();
                  }
              } );
         }
@@ -147,19 +147,19 @@ public class Setting : MonoBehaviour
 
         Main.instance.DoVibrateButton();
 
-        DRAVIRIO.GPGS _GPGS = Main.instance.GPGS();
+        DRAVIRIO.GPGS gpgs = Main.instance.GPGS();
 
-        if ( _GPGS.IsAuthenticate() == true )
+        if ( gpgs.IsAuthenticate() == true )
         {
-            _GPGS.ShowLeaderboard();
+            gpgs.ShowLeaderboard();
         }
         else
         {
-            _GPGS.Login( ( success ) =>
+            gpgs.Login( ( success ) =>
             {
                 if ( success == true )
                 {
-                    _GPGS.ShowLeaderboard();
+                    gpgs.ShowLeaderboard();
                 }
             } );
         }

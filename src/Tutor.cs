@@ -64,12 +64,12 @@ public class Tutor
         obj.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         obj.name = "Tutor";
 
-        GameObject _RootTutor = GameObject.Find("RootTutor");
-        obj.transform.SetParent(_RootTutor.transform, false);
+        GameObject root_tutor = GameObject.Find("RootTutor");
+        obj.transform.SetParent(root_tutor.transform, false);
 
         _Anim = obj.GetComponent<Animator>();
 
-        WandControl ctrl = _RootTutor.transform.parent.GetComponent<WandControl>();
+        WandControl ctrl = root_tutor.transform.parent.GetComponent<WandControl>();
         ctrl.StartCoroutine(CheckProcess(ctrl));
     }
 

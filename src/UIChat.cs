@@ -56,21 +56,21 @@ public class UIChat : MonoBehaviour
 
         {
             // Close portrait
-            GameObject _Control = GameObject.Find( "Control" );
-            if ( _Control != null )
+            GameObject control = GameObject.Find( "Control" );
+            if ( control != null )
             {
-                Control _C = _Control.GetComponent<Control>();
-                _C.InfoClose();
+                Control c = control.GetComponent<Control>();
+                c.InfoClose();
             }
         }
 
         {
             // Close chat view
-            GameObject _ChatView = GameObject.Find( "ChatView" );
-            if ( _ChatView != null )
+            GameObject chat_view = GameObject.Find( "ChatView" );
+            if ( chat_view != null )
             {
-                UIChatView _CV = _ChatView.transform.Find( "Root" ).GetComponent<UIChatView>();
-                _CV.Show( false );
+                UIChatView ui_chat_view = chat_view.transform.Find( "Root" ).GetComponent<UIChatView>();
+                ui_chat_view.Show( false );
             }
         }
 
@@ -99,18 +99,18 @@ public class UIChat : MonoBehaviour
 
         {
             // Open chat view
-            GameObject _ChatView = GameObject.Find( "ChatView" );
-            if ( _ChatView != null )
+            GameObject chat_view = GameObject.Find( "ChatView" );
+            if ( chat_view != null )
             {
-                UIChatView _CV = _ChatView.transform.Find( "Root" ).GetComponent<UIChatView>();
-                _CV.Show( true );
+                UIChatView ui_chat_view = chat_view.transform.Find( "Root" ).GetComponent<UIChatView>();
+                ui_chat_view.Show( true );
             }
         }
 
-        iTween _tween = GetComponent<iTween>();
-        if ( _tween )
+        iTween tween = GetComponent<iTween>();
+        if ( tween )
         {
-            Destroy( _tween );
+            Destroy( tween );
         }
 
         iTween.MoveTo( gameObject, iTween.Hash( "position", _MenuClosePos, "easetype", "easeInOutBack", "time", 0.5f, "oncomplete", "OnCloseComplete" ) );

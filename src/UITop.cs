@@ -11,7 +11,7 @@ public class UITop : MonoBehaviour
     public GameObject _Result;
     public GameObject _BattleLock;
     public Text _DisplayMode;
-    bool _DisPlayModeStart;
+    bool _DisplayModeStart;
 
     // Use this for initialization
     void Start()
@@ -141,7 +141,7 @@ public class UITop : MonoBehaviour
         Color color = _DisplayMode.color;
         _DisplayMode.color = new Color(color.r, color.g, color.b, 0.0f);
         _DisplayMode.gameObject.SetActive(true);
-        _DisPlayModeStart = true;
+        _DisplayModeStart = true;
     }
 
     void Update()
@@ -182,13 +182,13 @@ public class UITop : MonoBehaviour
         if (_DisplayMode.gameObject.activeSelf)
         {
             Color color = _DisplayMode.color;
-            if (color.a < 1.0f && _DisPlayModeStart)
+            if (color.a < 1.0f && _DisplayModeStart)
             {
                 color.a += Time.deltaTime;
                 if (color.a > 1.0f)
                 {
                     color.a = 1.0f;
-                    _DisPlayModeStart = false;
+                    _DisplayModeStart = false;
                 }
             }
             else

@@ -17,7 +17,7 @@ public abstract class WandControl: MonoBehaviour {
 
 	public	int						_TouchUseCount;				//이 컨트롤을 터치한 횟수, MoveControlMode 때는 사용되지 않았다.
 
-	bool							_isMoveControl;				//이 터치 컨트롤을 사용할 것인지 , 사용할 경우 Drag가 끝날 때 주문이 시전된다.
+	bool							_IsMoveControl;				//이 터치 컨트롤을 사용할 것인지 , 사용할 경우 Drag가 끝날 때 주문이 시전된다.
 	Vector3							_DiffPos							=	Vector2.zero;
 	Vector3							_StartPos							=	Vector2.zero;
 	public	int						_LastCMDUse							=	-1;					//마지막으로 사용된 커맨드, move_control의 SkillID
@@ -35,10 +35,10 @@ public abstract class WandControl: MonoBehaviour {
 	public int	last_cmd_use {		get { return _LastCMDUse; }	}
 
 	public void MoveControlMode( bool set ) {
-		_isMoveControl	=	set;
+		_IsMoveControl	=	set;
 	}
 	public bool GetMoveControlMode() {
-		return _isMoveControl;
+		return _IsMoveControl;
 	}
 
 	void Start () {
@@ -58,9 +58,9 @@ public abstract class WandControl: MonoBehaviour {
 
 		// Removing the iTween component cancels a return rotation still running from the previous
 		// release, so it does not fight the tilt set in Drag.
-		iTween ttween	=	_ControlWand.GetComponent<iTween>();
-		if ( ttween != null ) {
-			Destroy( ttween );
+		iTween tween	=	_ControlWand.GetComponent<iTween>();
+		if ( tween != null ) {
+			Destroy( tween );
 		}
 		OnDragBegin();
 	}
@@ -70,7 +70,7 @@ public abstract class WandControl: MonoBehaviour {
 	MoveControl 모드일 때는 회전이 끝난 후 드래그 방향으로 시전 판정을 한다.
 	 */
 	public void DragEnd () {
-		if ( _isMoveControl ) {
+		if ( _IsMoveControl ) {
 			// The direction is read before _StartPos is reset below; normalizing turns a diagonal
 			// like (1,1) into (0.71,0.71), which matches no direction.
 			Vector3	dir	=	GetDiff();
@@ -90,13 +90,13 @@ public abstract class WandControl: MonoBehaviour {
 	}
 
 	public void ButtonDown() {
-		if ( !_isMoveControl ) {
+		if ( !_IsMoveControl ) {
 			_TouchUseCount++;
 			DoButtonDown();
 		}
 	}
 	public void ButtonUp() {
-		if ( !_isMoveControl ) {
+		if ( !_IsMoveControl ) {
 			DoButtonUp();
 		}
 	}
