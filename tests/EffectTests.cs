@@ -3,7 +3,7 @@ using UnityEngine;
 using DigitalRuby.PyroParticles;
 using Xunit;
 
-// Job 18: the spell effect components run on the objects they sit on.
+// The spell effect components run on the objects they sit on.
 public class EffectTests : GameTest
 {
     static T Add<T>(string name, GameObject parent = null) where T : Component
